@@ -1,0 +1,113 @@
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using MobileApi.Model;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Data.SqlClient;
+
+namespace MobileApi.Controllers
+{
+    [Route("api/[controller]")]
+    [ApiController]
+    public class GetTableController : ControllerBase
+    {
+        private string findcolor(string tableNo, SqlConnection conn,string propertyid,string pos)
+        {
+            string status = "";
+            bool tso = false;
+            DataSet dss = global.getdataset("select ViewOrders_Popup,TSO from POS_Config", "tbl");
+            foreach (DataRow dr in dss.Tables[0].Rows)
+            {
+                if(dr["TSO"].ToString()!="") { tso = Convert.ToBoolean(dr["TSO"]); }
+            }
+
+            if (tso)
+            {
+                SqlDataAdapter da2 = new SqlDataAdapter("select sts from POS_ORDER_TRN where property_id=@propertyid  and POSID=@pos and tbl=@tbl and STS='O'", conn);
+                da2.SelectCommand.Parameters.AddWithValue("@propertyid", propertyid ?? "");
+                da2.SelectCommand.Parameters.AddWithValue("@pos", pos ?? "");
+                da2.SelectCommand.Parameters.AddWithValue("@tbl", tableNo ?? "");
+                DataSet ds2 = new DataSet();
+                da2.Fill(ds2);
+                if (ds2.Tables[0].Rows.Count > 0)
+                {
+                    foreach (DataRow dr2 in ds2.Tables[0].Rows)
+                    {
+                        status = "O";
+                    }
+                }
+
+            }
+            else
+            {
+                SqlDataAdapter da2 = new SqlDataAdapter("select sts from POS_ORDER_TRN where property_id=@propertyid  and POSID=@pos and tbl=@tbl and STS='O'", conn);
+                da2.SelectCommand.Parameters.AddWithValue("@propertyid", propertyid ?? "");
+                da2.SelectCommand.Parameters.AddWithValue("@pos", pos ?? "");
+                da2.SelectCommand.Parameters.AddWithValue("@tbl", tableNo ?? "");
+                DataSet ds2 = new DataSet();
+                da2.Fill(ds2);
+                if (ds2.Tables[0].Rows.Count > 0)
+                {
+                    foreach (DataRow dr2 in ds2.Tables[0].Rows)
+                    {
+                        status = "O";
+                    }
+                }
+                else
+                {
+                    SqlDataAdapter da1 = new SqlDataAdapter("select sts from POS_BILL_TRN where property_id=@propertyid  and POSid=@pos and  tbl=@tbl  and sts='B'", conn);
+                    da1.SelectCommand.Parameters.AddWithValue("@propertyid", propertyid ?? "");
+                    da1.SelectCommand.Parameters.AddWithValue("@pos", pos ?? "");
+                    da1.SelectCommand.Parameters.AddWithValue("@tbl", tableNo ?? "");
+                    DataSet ds1 = new DataSet();
+                    da1.Fill(ds1);
+                    foreach (DataRow dr1 in ds1.Tables[0].Rows)
+                    {
+                        status = "B";
+                    }
+                    
+                }
+            }
+
+            return status;
+        }
+
+        [HttpGet]
+        public List<TableMaster> Get(string propertyid,string poscode)
+        {
+            try
+            {
+                
+                SqlConnection conn = new SqlConnection(global.sampleConnectionString);
+                conn.Open();
+                SqlDataAdapter da = new SqlDataAdapter("select a.POSid,Table_No,STS,STW,b.Floor_Desc from POS_Table_MST a left outer join POS_Floor_Mst b on a.Floor=b.ID and a.POSID=b.posid where  a.Property_id=@propertyid and a.POSID=@poscode order  by Ttop,Table_no ", conn);
+                da.SelectCommand.Parameters.AddWithValue("@propertyid", propertyid ?? "");
+                da.SelectCommand.Parameters.AddWithValue("@poscode", poscode ?? "");
+                DataSet ds = new DataSet();
+                da.Fill(ds);
+                List<TableMaster> TM = new List<TableMaster>();
+                foreach (DataRow dr in ds.Tables[0].Rows)
+                {
+                    TableMaster t = new TableMaster();
+                    
+                    t.pos = dr["POSid"].ToString();
+                    t.table = dr["Table_No"].ToString();
+                    t.status = findcolor(dr["Table_No"].ToString(),conn,propertyid,dr["POSid"].ToString());
+                    t.stw = dr["STW"].ToString();
+                    t.section = dr["Floor_Desc"].ToString();
+                    TM.Add(t);
+                }
+                conn.Close();
+                return TM;
+            }
+            catch (Exception ex)
+            {
+                List<TableMaster> TM = new List<TableMaster>();
+                return TM; 
+            }
+        }
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace MobileApi.Model
+{
+    public class Config
+    {
+        public bool TSO { get; set; }
+    }
+}
