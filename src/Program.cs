@@ -12,6 +12,7 @@ builder.Services.AddSwaggerGen();
 
 
 global.sampleConnectionString= builder.Configuration.GetConnectionString("conn");
+BillPrinter.Folder = builder.Configuration["BillPrinterFolder"] ?? BillPrinter.Folder;
 
 builder.Services.AddApplicationInsightsTelemetry();
 var app = builder.Build();

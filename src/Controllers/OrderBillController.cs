@@ -70,8 +70,8 @@ namespace MobileApi.Controllers
                             foreach (MobileApi.Model.Variants v in it.variants)
                             {
                                 DataRow drow1 = veritm.NewRow();
-                                drow1["VARIANT_CODE"] = v.variantcode;
-                                drow1["ITEM_CODE"] = ord.itemcode;
+                                drow1["VARIANTID"] = v.variantcode;
+                                drow1["ITEMID"] = ord.itemcode;
                                 drow1["SN"] = ord.SN;
                                 drow1["ITEM_RATE"] = v.rate;
                                 drow1["QTY"] = 1;

@@ -59,7 +59,54 @@ namespace MobileApi.Model
             dt.Columns.Add("SN", typeof(int));
             dt.Columns.Add("ITEM_RATE", typeof(double));
             dt.Columns.Add("ORDER_NO", typeof(string));
+            dt.Columns.Add("QTY", typeof(double));
             return dt;
+        }
+
+        public static DataTable Settlement()
+        {
+            DataTable dt = new DataTable("Settlement");
+            dt.Columns.Add("SettCode", typeof(string));
+            dt.Columns.Add("SettName", typeof(string));
+            dt.Columns.Add("Amount", typeof(double));
+            dt.Columns.Add("CardNo", typeof(string));
+            return dt;
+        }
+
+        public static string CalculateTax(string taxid, string amount, string discount, DataTable? taxtrn)
+        {
+            double taxable = Convert.ToDouble(amount) - Convert.ToDouble(discount);
+            string result = "";
+            DataSet ds = getdataset("select a.TaxCodeId,b.TaxName,a.Factor from POS_TaxStruTrn a,POS_TaxCode b where a.TaxCodeId=b.ID and a.TaxStruId=@taxid order by a.TaxSrNo", "tbl", new SqlParameter("@taxid", taxid ?? ""));
+            foreach (DataRow dr in ds.Tables[0].Rows)
+            {
+                double factor = Convert.ToDouble(dr["Factor"]);
+                double tax = Math.Round(taxable * factor / 100, 2);
+                if (result != "") { result += Convert.ToChar(2); }
+                result += dr["TaxCodeId"].ToString() + Convert.ToChar(1) + tax.ToString() + Convert.ToChar(1) + dr["TaxName"].ToString() + Convert.ToChar(1) + taxable.ToString() + Convert.ToChar(1) + factor.ToString();
+                if (taxtrn != null)
+                {
+                    DataRow[] rows = taxtrn.Select("TaxCode='" + dr["TaxCodeId"].ToString() + "'");
+                    DataRow row = rows.Length > 0 ? rows[0] : taxtrn.NewRow();
+                    if (rows.Length == 0)
+                    {
+                        row["TaxCode"] = dr["TaxCodeId"].ToString();
+                        row["TaxName"] = dr["TaxName"].ToString();
+                        row["Taxable"] = 0;
+                        row["Tax"] = 0;
+                        taxtrn.Rows.Add(row);
+                    }
+                    row["Taxable"] = Convert.ToDouble(row["Taxable"]) + taxable;
+                    row["Tax"] = Convert.ToDouble(row["Tax"]) + tax;
+                    row["Tax_Per"] = factor;
+                }
+            }
+            return result;
+        }
+
+        public static double GetRoundOff(double amount)
+        {
+            return Math.Round(amount, 0, MidpointRounding.AwayFromZero);
         }
 
         public static DataTable Item()

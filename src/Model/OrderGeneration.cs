@@ -21,6 +21,15 @@ namespace MobileApi.Model
         public string? date { get; set; }
         public string? printflag { get; set; }
         public string? compguest { get; set; }
+        public string? cardNo { get; set; }
+    }
+
+    public class BillGeneration : OrderGeneration
+    {
+        public string? SubTotal { get; set; }
+        public string? Discount { get; set; }
+        public string? Taxes { get; set; }
+        public string? Total { get; set; }
     }
 
     public class OrderItem
@@ -38,6 +47,10 @@ namespace MobileApi.Model
         public string? groupcode { get; set;}
         public string? itemdisc { get; set; }
         public string? Extra1 { get; set; }
+        public string? Extra2 { get; set; }
+        public string? itemtype { get; set; }
+        public string? comptype { get; set; }
+        public string? sts { get; set; }
         public List<ItemGroups>? itemgroups { get; set; }
     }
 
@@ -53,12 +66,15 @@ namespace MobileApi.Model
         public string? variantcode { get; set; }
         public string? variantname { get; set; }
         public string? rate { get; set; }
+        public string? Qty { get; set; }
     }
 
     public class Orders
     {
         public int cvr { get; set; }
         public string? stw { get; set; }
+        public string? guestid { get; set; }
+        public string? guestname { get; set; }
         public List<string>? order { get; set; }
     }
 }
