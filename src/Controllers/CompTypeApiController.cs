@@ -22,8 +22,8 @@ namespace MobileApi.Controllers
 		{
 			try
 			{
-				SqlConnection conn = new SqlConnection();
-				conn = new SqlConnection(global.Getconnectionstring());
+				using SqlConnection conn = new SqlConnection();
+				conn.ConnectionString = global.Getconnectionstring();
 				conn.Open();
 				SqlDataAdapter da = new SqlDataAdapter("select Description from POS_Online_MST where Flag='CM'", conn);
 				DataSet ds = new DataSet();

@@ -19,8 +19,8 @@ namespace MobileApi.Controllers
 			try
 			{string compname = "";
 
-				SqlConnection conn = new SqlConnection();
-				conn = new SqlConnection(global.Getconnectionstring());
+				using SqlConnection conn = new SqlConnection();
+				conn.ConnectionString = global.Getconnectionstring();
 				conn.Open();
 				SqlDataAdapter da = new SqlDataAdapter("select comp_Name from POS_Comp where property_ID=@propertyid", conn);
 				da.SelectCommand.Parameters.AddWithValue("@propertyid", propertyid ?? "");

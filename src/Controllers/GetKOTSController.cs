@@ -18,7 +18,7 @@ namespace MobileApi.Controllers
         {
             try
             {
-                SqlConnection conn = new SqlConnection(global.Getconnectionstring());
+                using SqlConnection conn = new SqlConnection(global.Getconnectionstring());
                 conn.Open();
                 List<string> TM = new List<string>();
                 SqlDataAdapter da = new SqlDataAdapter("select distinct Order_No  from POS_ORDER_TRN where Property_ID=@propertyid and POSID=@pos and TBL=@tbl and STS='O'", conn);

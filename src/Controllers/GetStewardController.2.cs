@@ -19,8 +19,8 @@ namespace MobileApi.Controllers
 		{
 			try
 			{
-				SqlConnection conn = new SqlConnection();
-				conn = new SqlConnection(global.Getconnectionstring());
+				using SqlConnection conn = new SqlConnection();
+				conn.ConnectionString = global.Getconnectionstring();
 				conn.Open();
 				SqlDataAdapter da = new SqlDataAdapter("select UserID,Name from POS_EMP_MST where Property_ID='"+id.ToString()+"'", conn);
 				DataSet ds = new DataSet();

@@ -18,7 +18,7 @@ namespace MobileApi.Controllers
         {
             try
             {
-                SqlConnection con = new SqlConnection(global.Getconnectionstring());
+                using SqlConnection con = new SqlConnection(global.Getconnectionstring());
                 con.Open();
                 SqlDataAdapter se = new SqlDataAdapter("select UserID,Name from POS_EMP_MST where Property_ID='" + id + "'", con);
                 DataSet ds = new DataSet();

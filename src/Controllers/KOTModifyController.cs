@@ -16,7 +16,7 @@ namespace MobileApi.Controllers
                 System.Data.DataTable Variant = global.variantitem();
                 System.Data.DataRow dr;
                 System.Data.DataTable OrderItem = global.TaxTrn(); System.Data.DataTable s = global.Settlement(); ;
-                System.Data.SqlClient.SqlConnection objConn = new System.Data.SqlClient.SqlConnection();
+                using System.Data.SqlClient.SqlConnection objConn = new System.Data.SqlClient.SqlConnection();
                 System.Data.SqlClient.SqlCommand objCmd = new System.Data.SqlClient.SqlCommand();
                 objConn.ConnectionString = global.Getconnectionstring();
                 objConn.Open();

@@ -51,7 +51,7 @@ namespace MobileApi.Controllers
         {
             loginresult l = new loginresult();
             string pass = "";
-            SqlConnection objConn = new SqlConnection(global.Getconnectionstring());
+            using SqlConnection objConn = new SqlConnection(global.Getconnectionstring());
             objConn.Open();
             string pro = "";
             SqlDataAdapter ada = new SqlDataAdapter("select * from POS_Device_Setup where Deviceid=@deviceid", objConn);

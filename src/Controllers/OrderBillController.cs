@@ -16,7 +16,7 @@ namespace MobileApi.Controllers
             {
                 string mssg = "";
 
-                SqlConnection cn = new SqlConnection();
+                using SqlConnection cn = new SqlConnection();
                 cn.ConnectionString = MobileApi.Model.global.Getconnectionstring();
                 cn.Open();
                 DateTime sysdate = DateTime.Now;

@@ -16,7 +16,7 @@ namespace MobileApi.Controllers
             try
             {
                 MobileApi.Model.Orders ord = new MobileApi.Model.Orders();
-                SqlConnection cn = new SqlConnection(MobileApi.Model.global.Getconnectionstring());
+                using SqlConnection cn = new SqlConnection(MobileApi.Model.global.Getconnectionstring());
                 cn.Open();
                 List<string> lst = new List<string>();
                 SqlDataAdapter da1 = new SqlDataAdapter("select *  from POS_ORDER_TRN where Property_ID=@propertyid and POSID=@pos and TBL=@tbl and STS='O'", cn);

@@ -19,7 +19,7 @@ namespace MobileApi.Controllers
             {
 
                 List<MobileApi.Model.PosMaster> posmasters = new List<Model.PosMaster>();
-                SqlConnection cn = new SqlConnection(MobileApi.Model.global.Getconnectionstring());
+                using SqlConnection cn = new SqlConnection(MobileApi.Model.global.Getconnectionstring());
                 cn.Open();
                 SqlDataAdapter da = new SqlDataAdapter("select ID,POS_DESC,POS_TYP from POS_POS_MST where  Property_ID='" + id.ToString() + "' and ID in(Select POSID from POS_Device_Setup where DeviceID=@deviceid)", cn);
                 da.SelectCommand.Parameters.AddWithValue("@deviceid", deviceid ?? "");

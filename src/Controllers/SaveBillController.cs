@@ -22,7 +22,7 @@ namespace MobileApi.Controllers
                 DataTable veritm = MobileApi.Model.global.variantitem();
                 DataTable ttax = MobileApi.Model.global.TaxTrn();
                 DataTable sett = MobileApi.Model.global.Settlement();
-                SqlConnection cn = new SqlConnection();
+                using SqlConnection cn = new SqlConnection();
                 cn.ConnectionString = MobileApi.Model.global.Getconnectionstring();
                 cn.Open();
                 DateTime sysdate = DateTime.Now;

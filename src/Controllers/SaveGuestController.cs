@@ -18,7 +18,7 @@ namespace MobileApi.Controllers
             {
                 string guestno = "";
 
-                SqlConnection cn = new SqlConnection();
+                using SqlConnection cn = new SqlConnection();
                 cn.ConnectionString = MobileApi.Model.global.Getconnectionstring();
                 cn.Open();
 

@@ -15,7 +15,7 @@ namespace MobileApi.Controllers
             try
             {
                 string connstr = MobileApi.Model.global.Getconnectionstring();
-                SqlConnection con = new SqlConnection();
+                using SqlConnection con = new SqlConnection();
                 con.ConnectionString = connstr;
                 con.Open();
 

@@ -18,7 +18,7 @@ namespace MobileApi.Model
         public static DataSet getdataset(string strsql, string table)
         {
             DataSet ds = new DataSet();
-            SqlConnection conn = new SqlConnection();
+            using SqlConnection conn = new SqlConnection();
             conn.ConnectionString = sampleConnectionString;
             conn.Open();
             SqlDataAdapter da = new SqlDataAdapter(strsql, conn);
@@ -30,7 +30,7 @@ namespace MobileApi.Model
         public static DataSet getdataset(string strsql, string table, params SqlParameter[] parameters)
         {
             DataSet ds = new DataSet();
-            SqlConnection conn = new SqlConnection();
+            using SqlConnection conn = new SqlConnection();
             conn.ConnectionString = sampleConnectionString;
             conn.Open();
             SqlDataAdapter da = new SqlDataAdapter(strsql, conn);
@@ -138,7 +138,7 @@ namespace MobileApi.Model
         public static void ExecuteNon(string strsql)
         {
             DataSet ds = new DataSet();
-            SqlConnection conn = new SqlConnection();
+            using SqlConnection conn = new SqlConnection();
             conn.ConnectionString = sampleConnectionString;
             conn.Open();
             SqlCommand cmd = new SqlCommand();

@@ -149,9 +149,21 @@ namespace MobileApi.Tests
         [Fact]
         public async Task OrderOnABilledTableIsRefused()
         {
-            var t = await Post("SaveOrder", Order("T8", Item(1, "1", "1", 200, "1")));
-            Assert.Equal("false", t.GetProperty("status").GetString());
-            Assert.Contains("billed", t.GetProperty("message").GetString());
+            string conn = MobileApi.Model.global.sampleConnectionString;
+            MobileApi.Model.global.sampleConnectionString = conn + ";Max Pool Size=1;Connect Timeout=3";
+            try
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    var t = await Post("SaveOrder", Order("T8", Item(1, "1", "1", 200, "1")));
+                    Assert.Equal("false", t.GetProperty("status").GetString());
+                    Assert.Contains("billed", t.GetProperty("message").GetString());
+                }
+            }
+            finally
+            {
+                MobileApi.Model.global.sampleConnectionString = conn;
+            }
         }
 
         [Fact]
