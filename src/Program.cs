@@ -11,7 +11,7 @@ builder.Services.AddSwaggerGen();
 
 
 
-global.sampleConnectionString= builder.Configuration.GetConnectionString("conn");
+global.connectionString= builder.Configuration.GetConnectionString("conn");
 BillPrinter.Folder = builder.Configuration["BillPrinterFolder"] ?? BillPrinter.Folder;
 
 builder.Services.AddApplicationInsightsTelemetry();

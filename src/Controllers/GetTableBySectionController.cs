@@ -51,7 +51,7 @@ namespace MobileApi.Controllers
         {
             try
             {
-                using SqlConnection conn = new SqlConnection(global.sampleConnectionString);
+                using SqlConnection conn = new SqlConnection(global.connectionString);
                 conn.Open();
                 SqlDataAdapter da = new SqlDataAdapter("select a.POSid,Table_No,a.STS,a.STW,b.Floor_Desc from POS_Table_MST a left outer join POS_Floor_Mst b on a.Floor=b.ID where a.Property_id=@propertyid and a.POSID=@poscode and Floor_Desc=@section order  by Ttop,Table_no  ", conn);
                 da.SelectCommand.Parameters.AddWithValue("@propertyid", propertyid ?? "");

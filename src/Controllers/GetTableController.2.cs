@@ -91,7 +91,7 @@ namespace MobileApi.Controllers
 			try
 			{
 				using SqlConnection conn = new SqlConnection();
-				conn.ConnectionString = global.sampleConnectionString;
+				conn.ConnectionString = global.connectionString;
 				conn.Open();
 				SqlDataAdapter da = new SqlDataAdapter ("select a.POSid,Table_No,STS,STW,b.Floor_Desc from POS_Table_MST a left outer join POS_Floor_Mst b on" +
 					" a.Floor=b.ID and a.POSID=b.posid where  a.Property_id=@propertyid and a.POSID=@poscode order  by Ttop,Table_no ",conn);

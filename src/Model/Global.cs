@@ -6,20 +6,20 @@ namespace MobileApi.Model
 {
     public class global
     {
-        public  static string sampleConnectionString = "";
+        public  static string connectionString = "";
 
         public  readonly IConfiguration _iconfig;
 
        
        
         public static string Getconnectionstring()
-        { return sampleConnectionString; }
+        { return connectionString; }
 
         public static DataSet getdataset(string strsql, string table)
         {
             DataSet ds = new DataSet();
             using SqlConnection conn = new SqlConnection();
-            conn.ConnectionString = sampleConnectionString;
+            conn.ConnectionString = connectionString;
             conn.Open();
             SqlDataAdapter da = new SqlDataAdapter(strsql, conn);
             da.Fill(ds, table);
@@ -31,7 +31,7 @@ namespace MobileApi.Model
         {
             DataSet ds = new DataSet();
             using SqlConnection conn = new SqlConnection();
-            conn.ConnectionString = sampleConnectionString;
+            conn.ConnectionString = connectionString;
             conn.Open();
             SqlDataAdapter da = new SqlDataAdapter(strsql, conn);
             da.SelectCommand.Parameters.AddRange(parameters);
@@ -139,7 +139,7 @@ namespace MobileApi.Model
         {
             DataSet ds = new DataSet();
             using SqlConnection conn = new SqlConnection();
-            conn.ConnectionString = sampleConnectionString;
+            conn.ConnectionString = connectionString;
             conn.Open();
             SqlCommand cmd = new SqlCommand();
             cmd.Connection = conn;

@@ -149,8 +149,8 @@ namespace MobileApi.Tests
         [Fact]
         public async Task OrderOnABilledTableIsRefused()
         {
-            string conn = MobileApi.Model.global.sampleConnectionString;
-            MobileApi.Model.global.sampleConnectionString = conn + ";Max Pool Size=1;Connect Timeout=3";
+            string conn = MobileApi.Model.global.connectionString;
+            MobileApi.Model.global.connectionString = conn + ";Max Pool Size=1;Connect Timeout=3";
             try
             {
                 for (int i = 0; i < 2; i++)
@@ -162,7 +162,7 @@ namespace MobileApi.Tests
             }
             finally
             {
-                MobileApi.Model.global.sampleConnectionString = conn;
+                MobileApi.Model.global.connectionString = conn;
             }
         }
 
