@@ -11,11 +11,10 @@ namespace MobileApi.Controllers
         {
             try
             {
-                bool save = false;
                 System.Data.DataTable Item = global.Item();
                 System.Data.DataTable Variant = global.variantitem();
                 System.Data.DataRow dr;
-                System.Data.DataTable OrderItem = global.TaxTrn(); System.Data.DataTable s = global.Settlement(); ;
+                System.Data.DataTable OrderItem = global.TaxTrn();
                 using System.Data.SqlClient.SqlConnection objConn = new System.Data.SqlClient.SqlConnection();
                 System.Data.SqlClient.SqlCommand objCmd = new System.Data.SqlClient.SqlCommand();
                 objConn.ConnectionString = global.Getconnectionstring();
@@ -61,7 +60,6 @@ namespace MobileApi.Controllers
                             dr["Grp"] = ord.groupcode;
                             dr["ITEM_TYP"] = ord.itemtype;
                             dr["SN"] = ord.SN;
-                            save = true;
                             dr["Extra2"] = ord.Extra2;
                             dr["ACT_RATE"] = ord.itemrate;
                             dr["COMP_TYPE"] = ord.comptype;
@@ -95,7 +93,6 @@ namespace MobileApi.Controllers
                             dr["Grp"] = ord.groupcode;
                             dr["ITEM_TYP"] = ord.itemtype;
                             dr["SN"] = ord.SN;
-                            save = true;
                             dr["Extra2"] = ord.Extra2;
                             dr["ACT_RATE"] = ord.itemrate;
                             dr["COMP_TYPE"] = ord.comptype;

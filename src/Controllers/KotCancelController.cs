@@ -11,10 +11,6 @@ namespace MobileApi.Controllers
         {
             try
             {
-                System.Data.DataTable Item = global.Item();
-                System.Data.DataTable Variant = global.variantitem();
-                System.Data.DataTable OrderItem = global.TaxTrn();
-                System.Data.DataTable s1 = global.Settlement();
                 using System.Data.SqlClient.SqlConnection objConn = new System.Data.SqlClient.SqlConnection();
                 System.Data.SqlClient.SqlCommand objCmd = new System.Data.SqlClient.SqlCommand();
                 objConn.ConnectionString = global.Getconnectionstring();

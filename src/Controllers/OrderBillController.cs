@@ -172,7 +172,6 @@ namespace MobileApi.Controllers
                     {
                         if (b != "")
                         {
-                            mssg = b;
                             MobileApi.Model.BillPrint bp = new MobileApi.Model.BillPrint();
                             mssg = bp.PrintBill(sysdate, ordstr.pos, b,true);
                         }

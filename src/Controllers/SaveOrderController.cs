@@ -14,9 +14,8 @@ namespace MobileApi.Controllers
         {
             try
             {
-                string connstr = MobileApi.Model.global.Getconnectionstring();
                 using SqlConnection con = new SqlConnection();
-                con.ConnectionString = connstr;
+                con.ConnectionString = MobileApi.Model.global.Getconnectionstring();
                 con.Open();
 
                 DateTime dt = System.DateTime.Now;
@@ -75,8 +74,6 @@ namespace MobileApi.Controllers
 
                     }
                 }
-
-                DataTable globTblTax = MobileApi.Model.global.TaxTrn();
 
                 if (ordstr.cvr == null) ordstr.cvr = "0";
                 if (ordstr.orderremark == null) ordstr.orderremark = "";

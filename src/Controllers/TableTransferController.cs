@@ -20,9 +20,8 @@ namespace MobileApi.Controllers
 
             try
             {
-                string connstr = MobileApi.Model.global.Getconnectionstring();
                 using SqlConnection con = new SqlConnection();
-                con.ConnectionString = connstr;
+                con.ConnectionString = MobileApi.Model.global.Getconnectionstring();
                 con.Open();
 
                 DateTime dt = System.DateTime.Now;

@@ -137,7 +137,6 @@ namespace MobileApi.Model
        
         public static void ExecuteNon(string strsql)
         {
-            DataSet ds = new DataSet();
             using SqlConnection conn = new SqlConnection();
             conn.ConnectionString = connectionString;
             conn.Open();
