@@ -63,10 +63,10 @@ namespace MobileApi.Controllers
 
                     String s = global.CalculateTax(dr["TAXID"].ToString(), (Convert.ToDouble(dr["Item_qty"]) * Convert.ToDouble(dr["Item_rate"])).ToString(), (Convert.ToDouble(dr["Item_qty"]) * Convert.ToDouble(dr["Item_rate"]) * Convert.ToDouble(dr["Item_DISC"]) / 100).ToString(), null);
 
-                    System.String[] tazstr = s.Split(Convert.ToChar(2));
-                    for (int i = 0; i <= tazstr.Length - 1; i++)
+                    string[] taxstr = s.Split(Convert.ToChar(2));
+                    for (int i = 0; i <= taxstr.Length - 1; i++)
                     {
-                        string[] sr = tazstr[i].Split(Convert.ToChar(1));
+                        string[] sr = taxstr[i].Split(Convert.ToChar(1));
                         if (sr.Length != 1)
                         {
                             if (sr[0] != null && sr[1] != null)

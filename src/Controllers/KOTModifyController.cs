@@ -14,7 +14,7 @@ namespace MobileApi.Controllers
                 System.Data.DataTable Item = global.Item();
                 System.Data.DataTable Variant = global.variantitem();
                 System.Data.DataRow dr;
-                System.Data.DataTable OrderItem = global.TaxTrn();
+                System.Data.DataTable ttax = global.TaxTrn();
                 using System.Data.SqlClient.SqlConnection objConn = new System.Data.SqlClient.SqlConnection();
                 System.Data.SqlClient.SqlCommand objCmd = new System.Data.SqlClient.SqlCommand();
                 objConn.ConnectionString = global.Getconnectionstring();
@@ -32,7 +32,7 @@ namespace MobileApi.Controllers
                 System.Data.DataSet ds3 = global.getdataset("Select * from POS_TaxCode where Status='A'", "tbl");
                 foreach (System.Data.DataRow dr3 in ds3.Tables[0].Rows)
                 {
-                    System.Data.DataRow dr4 = OrderItem.NewRow();
+                    System.Data.DataRow dr4 = ttax.NewRow();
 
                     dr4["TaxCode"] = dr3["ID"].ToString();
                     dr4["TaxName"] = dr3["TaxName"].ToString();
@@ -41,7 +41,7 @@ namespace MobileApi.Controllers
                     dr4["TaxType"] = dr3["TaxType"].ToString();
 
 
-                    OrderItem.Rows.Add(dr4);
+                    ttax.Rows.Add(dr4);
                 }
                 foreach (OrderItem ord in ordstr.item)
                 {

@@ -34,38 +34,38 @@ namespace MobileApi.Controllers
                 DataTable tmpitem = MobileApi.Model.global.Item();
                 DataTable tmpvariant = MobileApi.Model.global.variantitem();
 
-                foreach (var Items in ordstr.item)
+                foreach (var ord in ordstr.item)
                 { 
                     DataRow dr1 = tmpitem.NewRow();
-                    dr1["ITEMID"] = Items.itemcode;
-                    dr1["ITEM_QTY"] = Items.itemqty;
-                    dr1["ITEM_RATE"] = Items.itemrate;
-                    dr1["ACT_RATE"] = Items.itemrate;
-                    if (Items.itemdisc == null)
+                    dr1["ITEMID"] = ord.itemcode;
+                    dr1["ITEM_QTY"] = ord.itemqty;
+                    dr1["ITEM_RATE"] = ord.itemrate;
+                    dr1["ACT_RATE"] = ord.itemrate;
+                    if (ord.itemdisc == null)
                     { dr1["DISC"] = 0; }
                     else
-                    {dr1["DISC"] = Items.itemdisc; }
-                    dr1["TAXID"] = Items.itemtaxstru;
-                    dr1["Remark"] = Items.itemremark;
-                    dr1["Grp"] = Items.groupcode;
-                    dr1["SN"] = Items.SN;
+                    {dr1["DISC"] = ord.itemdisc; }
+                    dr1["TAXID"] = ord.itemtaxstru;
+                    dr1["Remark"] = ord.itemremark;
+                    dr1["Grp"] = ord.groupcode;
+                    dr1["SN"] = ord.SN;
                     dr1["Item_Typ"] = "I";
                     dr1["COMP_TYPE"] = "";
                     dr1["STS"] = "";
 
-                    if (Items.Extra1 != null) { dr1["Extra1"] = Items.Extra1; }
+                    if (ord.Extra1 != null) { dr1["Extra1"] = ord.Extra1; }
                     tmpitem.Rows.Add(dr1);
 
-                    if (Items.itemgroups != null)
+                    if (ord.itemgroups != null)
                     {
-                        foreach (MobileApi.Model.ItemGroups v in Items.itemgroups)
+                        foreach (MobileApi.Model.ItemGroups v in ord.itemgroups)
                         {
                             foreach (MobileApi.Model.Variants v1 in v.variants)
                             {
                                 DataRow dr2 = tmpvariant.NewRow();
                                 dr2["VARIANTID"] = v1.variantcode;
-                                dr2["ITEMID"] = Items.itemcode;
-                                dr2["SN"] = Items.SN;
+                                dr2["ITEMID"] = ord.itemcode;
+                                dr2["SN"] = ord.SN;
                                 dr2["ITEM_RATE"] = v1.rate;
                                 dr2["QTY"] = v1.Qty;
                                 tmpvariant.Rows.Add(dr2);
@@ -98,14 +98,14 @@ namespace MobileApi.Controllers
                 cmd.Parameters.AddWithValue("@tmpitem", tmpitem);
                 cmd.Parameters.AddWithValue("@tmpvariant", tmpvariant);
                 cmd.Parameters.Add("@IPADD", SqlDbType.NVarChar).Value = "TABLET";
-                SqlParameter direct = new SqlParameter("@ORDNN", SqlDbType.NVarChar);
-                direct.Size = 100;
-                direct.Direction = ParameterDirection.Output;
-                cmd.Parameters.Add(direct);
+                SqlParameter prmout = new SqlParameter("@ORDNN", SqlDbType.NVarChar);
+                prmout.Size = 100;
+                prmout.Direction = ParameterDirection.Output;
+                cmd.Parameters.Add(prmout);
 
                     cmd.ExecuteNonQuery();
 
-                string[] strORef = direct.Value.ToString().Split('^');
+                string[] strORef = prmout.Value.ToString().Split('^');
                 string refstr = "";
                 foreach (string ordno in strORef)
                 {
