@@ -40,7 +40,7 @@ namespace MobileApi.Controllers
 			}
 			catch (Exception ex)
 			{
-				return ex.Message.ToString();
+				return ex.Message;
 
 
 			}

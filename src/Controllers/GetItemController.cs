@@ -50,7 +50,7 @@ namespace MobileApi.Controllers
                 }
                 if (taxinclusive)
                 {
-                    im.itemrate = Convert.ToDouble(Convert.ToDouble(dr["item_rate"]) * 100 / (100 + taxfac)).ToString("0.00");
+                    im.itemrate = (Convert.ToDouble(dr["item_rate"]) * 100 / (100 + taxfac)).ToString("0.00");
                 }
                 else
                 {

@@ -157,7 +157,7 @@ namespace MobileApi.Controllers
             {
                 trnstatus trn = new trnstatus();
                 trn.status = "Error";
-                trn.message = e.Message.ToString();
+                trn.message = e.Message;
                 return trn;
             }
         }

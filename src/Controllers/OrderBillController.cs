@@ -184,7 +184,7 @@ namespace MobileApi.Controllers
             }
             catch (Exception ex)
             {
-                return new MobileApi.Model.trnstatus { status = "false", message = ex.Message.ToString() };
+                return new MobileApi.Model.trnstatus { status = "false", message = ex.Message };
             }
         }
     }

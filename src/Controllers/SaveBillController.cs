@@ -70,7 +70,7 @@ namespace MobileApi.Controllers
                             dr1["COMP_TYPE"] = ord.comptype;
                             dr1["STS"] = ord.sts;
                             SqlDataAdapter da1 = new SqlDataAdapter("select Item_Open from POS_ITEM_MST where ID=@id", cn);
-                            da1.SelectCommand.Parameters.AddWithValue("@id", (object)ord.itemcode ?? "");
+                            da1.SelectCommand.Parameters.AddWithValue("@id", ord.itemcode ?? "");
                             DataSet ds1 = new DataSet();
                             da1.Fill(ds1);
                             foreach (DataRow dr11 in ds1.Tables[0].Rows)
@@ -107,7 +107,7 @@ namespace MobileApi.Controllers
                             dr1["COMP_TYPE"] = ord.comptype;
                             dr1["STS"] = ord.sts;
                             SqlDataAdapter da1 = new SqlDataAdapter("select Item_Open from POS_ITEM_MST where ID=@id", cn);
-                            da1.SelectCommand.Parameters.AddWithValue("@id", (object)ord.itemcode ?? "");
+                            da1.SelectCommand.Parameters.AddWithValue("@id", ord.itemcode ?? "");
                             DataSet ds1 = new DataSet();
                             da1.Fill(ds1);
                             foreach (DataRow dr11 in ds1.Tables[0].Rows)
@@ -185,7 +185,7 @@ namespace MobileApi.Controllers
             }
             catch (Exception ex)
             {
-                return new MobileApi.Model.trnstatus { status = "Error", message = ex.Message.ToString() };
+                return new MobileApi.Model.trnstatus { status = "Error", message = ex.Message };
             }
         }
     }

@@ -23,7 +23,7 @@ namespace MobileApi.Controllers
                 cn.Open();
 
                 SqlDataAdapter da = new SqlDataAdapter("select * from POS_Guest where Phone=@phone", cn);
-                da.SelectCommand.Parameters.AddWithValue("@phone", (object)gueststr.Phone ?? "");
+                da.SelectCommand.Parameters.AddWithValue("@phone", gueststr.Phone ?? "");
                 DataSet ds = new DataSet();
                 da.Fill(ds);
                 if (ds.Tables[0].Rows.Count > 0)
@@ -66,7 +66,7 @@ namespace MobileApi.Controllers
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
     }

@@ -137,7 +137,7 @@ namespace MobileApi.Controllers
                 MobileApi.Model.trnstatus t = new MobileApi.Model.trnstatus();
 
                 t.status = "false";
-                t.message = ex.Message.ToString();
+                t.message = ex.Message;
 
                 return t;
             }
